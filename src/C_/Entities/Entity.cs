@@ -4,5 +4,5 @@ using UnityEngine;
 
 namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 {
-    public enum EntityAction { Hesitate, Advance, Retreat, Roam }
+    public enum EntityAction { None, Hesitate, Advance, Retreat, Roam }
 }

@@ -1,12 +1,8 @@
-using ZenleVia.FiveNightsHosBengansMormor.Systems;
-using ZenleVia.Events;
 using ZenleVia.Logging;
 using UnityEngine;
 using System;
 using UnityEngine.UI;
 using ZenleVia.Utils;
-using ZenleVia.FiveNightsHosBengansMormor.Core;
-using ZenleVia.FiveNightsHosBengansMormor.AI;
 using ZenleVia.FiveNightsHosBengansMormor.Entities;
 using ZenleVia.FiveNightsHosBengansMormor.Visuals;
 

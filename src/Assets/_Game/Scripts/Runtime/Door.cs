@@ -46,7 +46,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 			rotateCoroutine = StartCoroutine(RotateDoor(fromRot, toRot));
 
 			OnDoorStateChanged?.Invoke(isOpen);
-			FNHBMSoundManager.Instance.PlayOneShot(isOpen ? openSound : closeSound, pitch: 1f, volume: 1f, playFromPlayer: true);
+			FNHBMSoundManager.Instance.PlayOneShot(isOpen ? openSound : closeSound, pitch: 1f, volume: 1f, autoDestroy: true);
 		}
 
 		public void Toggle()
