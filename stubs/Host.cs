@@ -69,7 +69,7 @@ namespace UnityEngine
 
             InputSystem.InputAction.Update();
             Wake();
-            foreach (Behaviour b in Ordered().Where(b => b.isOn && !b.started)) { b.started = true; Send(b, "Start"); }
+            foreach (Behaviour b in Ordered().Where(b => b.isOn && !b.started).ToList()) { b.started = true; Send(b, "Start"); }
             Broadcast("Update");
             StepCoroutines();
             Broadcast("LateUpdate");
@@ -84,13 +84,21 @@ namespace UnityEngine
         }
 
         internal static void Register(GameObject go) => gameObjects.Add(go);
-        internal static void Register(Component c) => components.Add(c);
+        internal static void Register(Component c)
+        {
+            components.Add(c);
+            ordered = null;
+        }
 
         internal static IEnumerable<Component> SceneComponents() =>
             components.Where(c => !c.destroyed && !c.gameObject.transform.root.gameObject.isPrefab);
 
         /// <summary>Takes a GameObject out of the scene, as a prefab asset: nothing finds it, wakes it or draws it.</summary>
-        public static void MakePrefab(GameObject go) => go.isPrefab = true;
+        public static void MakePrefab(GameObject go)
+        {
+            go.isPrefab = true;
+            ordered = null;
+        }
 
         internal static void LoadScene(string sceneName)
         {
@@ -124,9 +132,14 @@ namespace UnityEngine
             return order;
         }
 
-        private static List<Behaviour> Ordered() =>
-            components.OfType<Behaviour>().Where(b => !b.destroyed && !b.gameObject.transform.root.gameObject.isPrefab)
+        private static List<Behaviour> ordered;
+
+        private static List<Behaviour> Ordered()
+        {
+            ordered ??= components.OfType<Behaviour>().Where(b => !b.destroyed && !b.gameObject.transform.root.gameObject.isPrefab)
                 .OrderBy(b => OrderOf(b.GetType())).ToList();
+            return ordered;
+        }
 
         private static void Wake()
         {
@@ -200,7 +213,7 @@ namespace UnityEngine
                 }
                 else DestroyComponent((Component)obj);
             }
-            components.RemoveAll(c => c.destroyed);
+            if (components.RemoveAll(c => c.destroyed) > 0) ordered = null;
             gameObjects.RemoveAll(g => g.destroyed);
         }
 

@@ -94,6 +94,12 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type) && transform != null)
+            {
+                ReplaceTransform(type);
+                return transform;
+            }
+
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type required in req.Types)

@@ -24,7 +24,7 @@ namespace UnityEngine
 
         /// <summary>Where PlayerPrefs keeps its file; the host may point it elsewhere.</summary>
         public static string persistentDataPath { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", Assembly.GetEntryAssembly()?.GetName().Name ?? "Game");
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", Assembly.GetEntryAssembly()?.GetName().Name ?? "Game");
 
         /// <summary>Quits: saves PlayerPrefs, as Unity does on quit.</summary>
         public static void Quit() => PlayerPrefs.Save();
