@@ -49,15 +49,13 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float spatialBlend { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
             if (resource != null) played.Add(this);
         }
 
-        public void Stop() => isPlaying = false;
+        public void Stop() { }
 
         internal static void PrintPlayed()
         {

@@ -188,7 +188,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogError($"{e.InnerException.GetType().Name}: {e.InnerException.Message} ({type.Name}.{message})\n{e.InnerException.StackTrace}");
+                Debug.LogError($"{e.InnerException.GetType().Name}: {e.InnerException.Message} ({type.Name}.{message})");
             }
         }
 
@@ -264,7 +264,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogError($"{e.GetType().Name}: {e.Message} (coroutine of {co.owner.GetType().Name})\n{e.StackTrace}");
+                Debug.LogError($"{e.GetType().Name}: {e.Message} (coroutine of {co.owner.GetType().Name})");
                 more = false;
             }
             if (!more)

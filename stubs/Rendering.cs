@@ -92,7 +92,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider.transform;
-        public float distance { get; internal set; }
+        internal float distance { get; set; }
     }
 
     public static class Physics

@@ -56,7 +56,7 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context = null) => Write("Warning: ", message);
         public static void LogError(object message, Object context = null) => Write("Error: ", message);
 
-        private static void Write(string level, object message) => Console.WriteLine(level + RichText.Replace(message?.ToString() ?? "Null", ""));
+        private static void Write(string level, object message) => Console.WriteLine(level + RichText.Replace(message?.ToString() ?? "Null", "").TrimEnd().Replace("\r", "").Replace("\n", " | "));
     }
 
     public static class PlayerPrefs

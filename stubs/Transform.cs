@@ -15,7 +15,6 @@ namespace UnityEngine
         public Transform root => parentTransform == null ? this : parentTransform.root;
 
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 
         public Vector3 position
         {

@@ -44,8 +44,8 @@ namespace UnityEngine.Rendering.Universal
 
     public class ScriptableRendererFeature : ScriptableObject
     {
-        public bool isActive { get; private set; }
-        public void SetActive(bool active) => isActive = active;
+        private bool active;
+        public void SetActive(bool active) => this.active = active;
     }
 
     public class FullScreenPassRendererFeature : ScriptableRendererFeature

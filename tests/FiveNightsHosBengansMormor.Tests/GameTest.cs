@@ -68,6 +68,16 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Host.Frame();
         }
 
+        /// <summary>Starts night 1 with one generic entity, Ghost, in place of the night's entities.</summary>
+        protected static EntityDefinition Ghost(string start, string returnRoom, int level, params string[] forbidden)
+        {
+            var ghost = ScriptableObject.CreateInstance<EntityDefinition>();
+            foreach (var (field, value) in new (string, object)[] { ("EntityName", "Ghost"), ("StartRoomName", start), ("ReturnRoomName", returnRoom), ("ForbiddenRooms", forbidden) })
+                Inspector.Set(ghost, field, value);
+            StartNight(edit: nights => nights[0].Entities = new[] { new EntityEntry { Definition = ghost, Aggressiveness = level } });
+            return ghost;
+        }
+
         protected static T Field<T>(object target, string name)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)

@@ -205,10 +205,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
         [Fact]
         public void GenericEntity_MovesEveryFourSeconds_AvoidsForbiddenRooms_AndJumpscaresInTheBedroom()
         {
-            var ghost = ScriptableObject.CreateInstance<EntityDefinition>();
-            foreach (var (field, value) in new (string, object)[] { ("EntityName", "Ghost"), ("StartRoomName", "LivingRoom"), ("ReturnRoomName", "LivingRoom"), ("ForbiddenRooms", new[] { "LeftCorridorFar", "Kitchen", "MormorsBedroom" }) })
-                Inspector.Set(ghost, field, value);
-            StartNight(edit: nights => nights[0].Entities = new[] { new EntityEntry { Definition = ghost, Aggressiveness = 20 } });
+            Ghost("LivingRoom", "LivingRoom", 20, "LeftCorridorFar", "Kitchen", "MormorsBedroom");
 
             var visited = new List<string>();
             Manager.OnEntityMoved += (entity, from, to, quiet) => visited.Add(to.Name);

@@ -28,6 +28,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Assert.Empty(map["Bedroom"].Connections);
             Assert.Equal(new[] { "LeftCorridorNear" }, Names(map["BedroomDoorLeft"].BackLinks));
             Assert.Equal(new[] { "LeftCorridorFar" }, Names(map["LeftCorridorNear"].BackLinks));
+            Assert.Equal(new[] { "LivingRoom", "MormorsBedroom", "FrontPorch", "DiningRoom", "Garage" }, Names(map["Kitchen"].BackLinks));
             Assert.Null(map["Attic"]);
 
             Assert.True(map["BedroomDoorLeft"].HasDoorTo(map.Root, out bool open) && open);
@@ -35,15 +36,6 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Assert.True(map["BedroomDoorLeft"].HasDoorTo(map.Root, out open));
             Assert.False(open);
             Assert.False(map["LeftCorridorNear"].HasDoorTo(map["BedroomDoorLeft"], out _));
-        }
-
-        private static EntityDefinition Ghost(string start, string returnRoom, int level, params string[] forbidden)
-        {
-            var ghost = ScriptableObject.CreateInstance<EntityDefinition>();
-            foreach (var (field, value) in new (string, object)[] { ("EntityName", "Ghost"), ("StartRoomName", start), ("ReturnRoomName", returnRoom), ("ForbiddenRooms", forbidden) })
-                Inspector.Set(ghost, field, value);
-            StartNight(edit: nights => nights[0].Entities = new[] { new EntityEntry { Definition = ghost, Aggressiveness = level } });
-            return ghost;
         }
 
         [Fact]
