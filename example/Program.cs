@@ -77,7 +77,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
                     PrintScreen();
                     break;
                 case "wait": case "mouse": case "press": case "hold": case "click": case "slide":
-                    Console.WriteLine($"Can't take '{line}': see the README for the input.");
+                    Console.WriteLine($"Can't take '{line}': a number is missing or is not a number (see the README).");
                     break;
                 default:
                     DevConsole.Execute(line);
@@ -92,7 +92,10 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             int valueAt = hold ? 3 : 2;
             float seconds = 0f, value = 1f;
             if ((hold && !Number(words[2], out seconds)) || (words.Length > valueAt && !Number(words[valueAt], out value)))
+            {
+                Console.WriteLine($"Can't take '{string.Join(" ", words)}': a value is not a number.");
                 return;
+            }
 
             InputAction action = InputManager.Instance ? InputManager.Instance[words[1]] : null;
             if (action == null)
@@ -182,11 +185,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
                 return true;
             });
 
-        private static bool Number(string word, out float value)
-        {
-            if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return true;
-            Console.WriteLine($"'{word}' is not a number.");
-            return false;
-        }
+        private static bool Number(string word, out float value) =>
+            float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
     }
 }
