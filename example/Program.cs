@@ -165,6 +165,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             Print("visual", UnityEngine.Object.FindObjectsByType<MeshRenderer>(FindObjectsSortMode.None).Where(r => r.enabled)
                 .Select(r => $"{r.name} ({r.material?.name}{(r.material != null && r.material.color != Color.white ? ", " + r.material.color : "")})"));
             Print("light", UnityEngine.Object.FindObjectsByType<Light>(FindObjectsSortMode.None).Where(l => l.enabled).Select(l => l.name));
+            if (Gizmos.drawn > 0) Console.WriteLine($"gizmos (Editor): {Gizmos.drawn} drawn");
         }
 
         private static void Print(string what, System.Collections.Generic.IEnumerable<string> items)

@@ -249,7 +249,7 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.Where(c => match(c)).ToList()) StopCoroutine(co);
         }
 
-        internal static void StopCoroutinesUnder(GameObject go) =>
+        internal static void StopInactiveCoroutines() =>
             StopCoroutines(co => !co.owner.gameObject.activeInHierarchy);
 
         private static void Step(Coroutine co)

@@ -87,7 +87,7 @@ namespace UnityEngine
             active = value;
             foreach (Behaviour b in transform.GetComponentsInChildren<Behaviour>())
                 Host.Refresh(b);
-            if (!value) Host.StopCoroutinesUnder(this);
+            if (!value) Host.StopInactiveCoroutines();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
