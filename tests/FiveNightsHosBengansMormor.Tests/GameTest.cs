@@ -55,15 +55,15 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
         {
             Run($"click Start Night {night}");
             var nights = Field<NightEntry[]>(Object.FindAnyObjectByType<FNHBMManager>(), "nights");
-            foreach (NightEntry entry in nights)
+            for (int n = 0; n < nights.Length; n++)
             {
-                foreach (int i in Enumerable.Range(0, entry.Entities.Length).Where(_ => calm))
+                nights[n].HourDurationSeconds = hourSeconds;
+                for (int i = 0; calm && i < nights[n].Entities.Length; i++)
                 {
-                    entry.Entities[i].Aggressiveness = 0;
-                    entry.Entities[i].AggressivenessIncreases = new EntityEntry.AggressivenessIncreaseEntry[0];
+                    nights[n].Entities[i].Aggressiveness = 0;
+                    nights[n].Entities[i].AggressivenessIncreases = new EntityEntry.AggressivenessIncreaseEntry[0];
                 }
             }
-            for (int n = 0; n < nights.Length; n++) nights[n].HourDurationSeconds = hourSeconds;
             edit?.Invoke(nights);
             Host.Frame();
         }

@@ -344,10 +344,10 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Run("SetEntityRoom Aimo Kitchen", "SetEntityRoom Aimo LeftCorridorNear");
             Assert.Matches(@"\[sound\] AimoSteps volume 0\.20 ", Output.ToString());
             Assert.Matches(@"\[sound\] AimoSteps volume 0\.56 ", Output.ToString());
-            Assert.NotEmpty(FNHBMSoundManager.Instance.transform.Cast<Transform>().Where(t => t.name == "TempAudio_AimoSteps"));
+            Assert.Contains(FNHBMSoundManager.Instance.transform.Cast<Transform>(), t => t.name == "TempAudio_AimoSteps");
 
             Run("wait 1.5");
-            Assert.Empty(FNHBMSoundManager.Instance.transform.Cast<Transform>().Where(t => t.name == "TempAudio_AimoSteps"));
+            Assert.DoesNotContain(FNHBMSoundManager.Instance.transform.Cast<Transform>(), t => t.name == "TempAudio_AimoSteps");
         }
 
         [Fact]
