@@ -136,8 +136,7 @@ namespace UnityEngine
 
         private static List<Behaviour> Ordered()
         {
-            ordered ??= components.OfType<Behaviour>().Where(b => !b.destroyed && !b.gameObject.transform.root.gameObject.isPrefab)
-                .OrderBy(b => OrderOf(b.GetType())).ToList();
+            ordered ??= SceneComponents().OfType<Behaviour>().OrderBy(b => OrderOf(b.GetType())).ToList();
             return ordered;
         }
 
