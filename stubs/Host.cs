@@ -275,7 +275,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds wait: co.resumeTime = Time.time + wait.seconds; co.resumeFrame = 0; break;
                 case Coroutine inner: co.waitFor = inner; break;
-                case IEnumerator nested: co.waitFor = StartCoroutine(co.owner, nested); break;
             }
         }
 

@@ -137,7 +137,6 @@ namespace UnityEngine
             return component != null;
         }
 
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
     }
 

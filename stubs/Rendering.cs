@@ -60,16 +60,9 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private readonly Color[] pixels;
-        private readonly int width;
+        public Texture2D(int width, int height) { }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            pixels = new Color[width * height];
-        }
-
-        public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
     }
 
@@ -92,7 +85,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider.transform;
-        internal float distance { get; set; }
     }
 
     public static class Physics
@@ -120,7 +112,7 @@ namespace UnityEngine
                 if (!miss && tMin < best)
                 {
                     best = tMin;
-                    hitInfo = new RaycastHit { collider = box, distance = tMin };
+                    hitInfo = new RaycastHit { collider = box };
                 }
             }
             return hitInfo.collider != null;

@@ -11,7 +11,7 @@ namespace UnityEngine
         private Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
 
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }

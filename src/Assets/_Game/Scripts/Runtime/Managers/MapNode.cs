@@ -56,7 +56,5 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
             isOpen = door();
             return true;
         }
-
-        public override string ToString() => Name;
     }
 }
