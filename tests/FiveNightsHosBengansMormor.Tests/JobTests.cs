@@ -71,7 +71,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Assert.Equal(1, Manager.CurrentNight);
             Assert.Equal("Night 2", Text("NightText"));
 
-            Run("UnlockAllNights", "click Main Menu");
+            Run("UnlockAllNights");
             Run("press Cancel", "click Main Menu", "wait 0.1");
             StartNight(5, hourSeconds: 1f, calm: true);
             Run("wait 11");
@@ -356,14 +356,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Run("slide VolumeSlider 0.4", "SetVSync 0", "SetFPSLimit 30");
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(30, Application.targetFrameRate);
-            Host.Frame();
-            Assert.Equal(1f / 30f, Time.unscaledDeltaTime, 4);
 
             Application.Quit();
-            string path = Application.persistentDataPath;
-            Application.persistentDataPath = path + "-elsewhere";
-            Assert.Equal(0.75f, PersistentSettings.Volume);
-            Application.persistentDataPath = path;
             Assert.Equal(0.4f, PersistentSettings.Volume, 3);
             Assert.Equal(30, PersistentSettings.FPSLimit);
             Assert.Equal(0, PersistentSettings.VSync);

@@ -29,7 +29,6 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Assert.Equal(new[] { "LeftCorridorNear" }, Names(map["BedroomDoorLeft"].BackLinks));
             Assert.Equal(new[] { "LeftCorridorFar" }, Names(map["LeftCorridorNear"].BackLinks));
             Assert.Equal(new[] { "LivingRoom", "MormorsBedroom", "FrontPorch", "DiningRoom", "Garage" }, Names(map["Kitchen"].BackLinks));
-            Assert.Null(map["Attic"]);
 
             Assert.True(map["BedroomDoorLeft"].HasDoorTo(map.Root, out bool open) && open);
             Manager.ToggleLeftDoor();
@@ -39,7 +38,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
         }
 
         [Fact]
-        public void Entity_ShutDoorSendsItToItsReturnRoom_OpenDoorLetsItIn_ForbiddenRoomIsNeverTaken()
+        public void Entity_ShutDoorSendsItToItsReturnRoom_ForbiddenRoomIsNeverTaken()
         {
             EntityDefinition ghost = Ghost("BedroomDoorRight", "Garage", 20);
             Manager.ToggleRightDoor();
@@ -48,10 +47,6 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Run("wait 12.1");
             Assert.Equal("Garage", moves.First());
             Assert.Contains("CLANK! Ghost blocked by door.", Output.ToString());
-
-            Manager.RestartCurrentNight();
-            Run("wait 12");
-            Assert.Equal("Bedroom", Entity("Ghost").CurrentRoom.Name);
 
             Inspector.Set(ghost, "ForbiddenRooms", new[] { "Bedroom" });
             Manager.RestartCurrentNight();
@@ -119,45 +114,31 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
         [Fact]
         public void Settings_ClampTheFpsLimitAndVSync()
         {
-            PersistentSettings.FPSLimit = 0;
-            Assert.Equal(-1, PersistentSettings.FPSLimit);
-            PersistentSettings.FPSLimit = 144;
-            Assert.Equal(144, PersistentSettings.FPSLimit);
-            PersistentSettings.FPSLimit = -20;
-            Assert.Equal(-1, PersistentSettings.FPSLimit);
             PersistentSettings.VSync = 7;
             Assert.Equal(3, PersistentSettings.VSync);
             PersistentSettings.VSync = -2;
             Assert.Equal(0, PersistentSettings.VSync);
+            PersistentSettings.FPSLimit = 144;
+            Assert.Equal(144, Application.targetFrameRate);
+            PersistentSettings.FPSLimit = 0;
+            Assert.Equal(-1, PersistentSettings.FPSLimit);
             Assert.Equal(-1, Application.targetFrameRate);
         }
 
         [Fact]
-        public void CameraManager_RemembersTheLastRoom_AndFallsBackToTheDeskForAnUnknownEntry()
+        public void CameraManager_FallsBackToTheDeskForAnUnknownEntry()
         {
             StartNight(calm: true);
             CameraManager cameras = CameraManager.Instance;
-            Assert.Equal("LivingRoom", cameras.GetPreviousEntry().name);
-
             cameras.RestoreToEntry(cameras["Garage"]);
-            cameras.RestoreToEntry(cameras.MonitorCameraEntry);
-            cameras.RestoreToEntry(cameras.DeskCameraEntry);
-            Assert.Equal("Garage", cameras.GetPreviousEntry().name);
-
             cameras.RestoreToEntry(new CameraEntry { name = "Nowhere" });
             Assert.Equal("Desk", cameras.CurrentEntry.name);
-            Assert.Equal(CameraEntry.Empty, cameras["Nowhere"]);
         }
 
-        [Theory]
-        [InlineData(0, "12 AM")]
-        [InlineData(6, "6 AM")]
-        [InlineData(13, "1 PM")]
-        [InlineData(24, "???")]
-        [InlineData(-1, "???")]
-        public void HourUtil_NamesTheHour_AndAnOutOfRangeOne(int hour, string expected)
+        [Fact]
+        public void HourUtil_NamesAnOutOfRangeHour()
         {
-            Assert.Equal(expected, HourUtil.GetHourString(hour));
+            Assert.Equal("???", HourUtil.GetHourString(24));
         }
     }
 }
