@@ -89,6 +89,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
         private static void Press(string[] words)
         {
             bool hold = words[0] == "hold";
+            bool show = hold && words[^1] == "screen";
+            if (show) words = words[..^1];
             int valueAt = hold ? 3 : 2;
             float seconds = 0f, value = 1f;
             if ((hold && !Number(words[2], out seconds)) || (words.Length > valueAt && !Number(words[valueAt], out value)))
@@ -107,6 +109,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             action.Press(value);
             if (hold) Host.Run(seconds);
             else Host.Frame();
+            if (show) PrintScreen();
             action.Release();
             Host.Frame();
         }
@@ -152,6 +155,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
                 Vector3 forward = CameraManager.Instance.Camera.transform.forward;
                 Console.WriteLine($"camera: {CameraManager.Instance.CurrentEntry.name} (yaw {Math.Atan2(forward.x, forward.z) * 180 / Math.PI:0})");
             }
+            Material staticPass = Scenes.StaticFeature.passMaterial;
+            float staticStrength = staticPass != null ? staticPass.GetFloat("_Intensity") : 0f;
+            if (staticStrength > 0f) Console.WriteLine($"static: {staticStrength:0.00}");
 
             Print("text", Shown<TMP_Text>().Where(t => t.text.Length > 0 && !(t.transform.parent && t.transform.parent.GetComponent<Selectable>()))
                 .Select(t => $"{t.name} \"{t.text}\""));
@@ -165,6 +171,11 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             Print("visual", UnityEngine.Object.FindObjectsByType<MeshRenderer>(FindObjectsSortMode.None).Where(r => r.enabled)
                 .Select(r => $"{r.name} ({r.material?.name}{(r.material != null && r.material.color != Color.white ? ", " + r.material.color : "")})"));
             Print("light", UnityEngine.Object.FindObjectsByType<Light>(FindObjectsSortMode.None).Where(l => l.enabled).Select(l => l.name));
+            Print("audio", UnityEngine.Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(s => s.resource != null).Select(s =>
+            {
+                string[] notes = new[] { s.loop ? "loop" : null, s.panStereo != 0f ? $"pan {s.panStereo:0.00}" : null }.Where(n => n != null).ToArray();
+                return s.resource.name + (notes.Length > 0 ? $" ({string.Join(", ", notes)})" : "");
+            }));
             if (Gizmos.drawn > 0) Console.WriteLine($"gizmos (Editor): {Gizmos.drawn} drawn");
         }
 

@@ -31,6 +31,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
 
         public const string SoltalioRoom = "DiningRoom";
 
+        /// <summary>The renderer's static pass, a project asset: CameraFlickerController sets its material's _Intensity.</summary>
+        public static readonly FullScreenPassRendererFeature StaticFeature = Asset<FullScreenPassRendererFeature>("StaticFeature");
+
         public static void Register()
         {
             Host.RegisterScene("MainMenu", BuildMainMenu);
@@ -119,7 +122,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             Add<BrightnessController>("PostProcessVolume").GetComponent<Volume>().profile = profile;
 
             Set(Add<CameraFlickerController>("CameraFlicker"),
-                ("fullScreenPassRendererFeature", Asset<FullScreenPassRendererFeature>("StaticFeature")), ("sourceMaterial", new Material("Static")));
+                ("fullScreenPassRendererFeature", StaticFeature), ("sourceMaterial", new Material("Static")));
 
             foreach (string room in WatchedRooms)
             {
