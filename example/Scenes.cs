@@ -20,7 +20,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
     /// </summary>
     public static class Scenes
     {
-        public static readonly string[] EntityNames = { "Aimo", "Hermelin", "Soltalio" };
+        public static readonly string[] EntityNames = { "Aimo", "Hermelin", "Soltalio", "Ghost" };
 
         /// <summary>The rooms the player can watch, in the order of the camera entries after Desk and Monitor.</summary>
         public static readonly string[] WatchedRooms =
@@ -171,13 +171,19 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
                 ("nightEndedPanel", nightEnded), ("gameOverAction", gameOver), ("menuAction", menu));
         }
 
-        /// <summary>Five nights of six hours; the entities grow more aggressive night by night and hour by hour.</summary>
+        /// <summary>
+        /// Five nights of six hours; the entities grow more aggressive night by night and hour by hour. Ghost, the plain
+        /// entity, sleeps through night 1 and wakes a little more each night after.
+        /// </summary>
         private static NightEntry[] Nights()
         {
-            var aimo = Definition<AimoDefinition>("Aimo", "MormorsBedroom", ("ReturnRoomName", "LivingRoom"), ("ForbiddenRooms", new[] { "Bathroom" }));
+            var aimo = Definition<AimoDefinition>("Aimo", "MormorsBedroom", ("ReturnRoomName", "LivingRoom"), ("ForbiddenRooms", new[] { "Bathroom" }),
+                ("MoveToAudioEntries", RoomSound("LivingRoom", "LivingRoomFloor")), ("MoveFromAudioEntries", RoomSound("Hall", "HallDoor")));
             var hermelin = Definition<HermelinDefinition>("Hermelin", "Bathroom");
             var soltalio = Definition<SoltalioDefinition>("Soltalio", SoltalioRoom,
                 ("RunAudio", Clip("SoltalioRun", 3f)), ("StealthAudio", Clip("SoltalioStealth", 1f)));
+            var ghost = Definition<EntityDefinition>("Ghost", "RightCorridorFar", ("ReturnRoomName", "Hall"), ("ForbiddenRooms", new[] { "Bathroom", "LivingRoom" }));
+            int[] ghostLevels = { 0, 2, 5, 8, 10 };
 
             int[][] levels = { new[] { 3, 5, 8, 11, 15 }, new[] { 0, 2, 4, 6, 9 }, new[] { 1, 3, 6, 9, 12 } };
             EntityDefinition[] definitions = { aimo, hermelin, soltalio };
@@ -195,7 +201,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
                         new EntityEntry.AggressivenessIncreaseEntry { Hour = 2, NewBaseAggressiveness = levels[i][night] + 1 },
                         new EntityEntry.AggressivenessIncreaseEntry { Hour = 4, NewBaseAggressiveness = levels[i][night] + 3 },
                     },
-                }).ToArray(),
+                }).Append(new EntityEntry { Definition = ghost, Aggressiveness = ghostLevels[night] }).ToArray(),
             }).ToArray();
         }
 
@@ -298,6 +304,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
         {
             Volume = 0.8f, PitchRange = new Vector2(0.9f, 1.1f), MaxDepth = maxDepth, Audio = Clip(clip, seconds),
         };
+
+        private static EntityDefinition.MoveAudioEntry[] RoomSound(string room, string clip) =>
+            new[] { new EntityDefinition.MoveAudioEntry { RoomName = room, MoveAudioEntries = new[] { Sound(clip, 0.8f, 6) } } };
 
         private static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 

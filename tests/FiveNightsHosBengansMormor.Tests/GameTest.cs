@@ -68,13 +68,17 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Host.Frame();
         }
 
-        /// <summary>Starts night 1 with one generic entity, Ghost, in place of the night's entities.</summary>
+        /// <summary>Starts night 1 with the generic entity, Ghost, alone, its rooms and level set for the test.</summary>
         protected static EntityDefinition Ghost(string start, string returnRoom, int level, params string[] forbidden)
         {
-            var ghost = ScriptableObject.CreateInstance<EntityDefinition>();
-            foreach (var (field, value) in new (string, object)[] { ("EntityName", "Ghost"), ("StartRoomName", start), ("ReturnRoomName", returnRoom), ("ForbiddenRooms", forbidden) })
-                Inspector.Set(ghost, field, value);
-            StartNight(edit: nights => nights[0].Entities = new[] { new EntityEntry { Definition = ghost, Aggressiveness = level } });
+            EntityDefinition ghost = null;
+            StartNight(edit: nights =>
+            {
+                ghost = nights[0].Entities.First(e => e.Name == "Ghost").Definition;
+                foreach (var (field, value) in new (string, object)[] { ("StartRoomName", start), ("ReturnRoomName", returnRoom), ("ForbiddenRooms", forbidden) })
+                    Inspector.Set(ghost, field, value);
+                nights[0].Entities = new[] { new EntityEntry { Definition = ghost, Aggressiveness = level } };
+            });
             return ghost;
         }
 

@@ -43,7 +43,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
 
             Assert.Equal(15, Manager.GameMap.Nodes.Count);
             Assert.Equal("Bedroom", Manager.GameMap.Root.Name);
-            Assert.Equal(new[] { "Aimo", "Hermelin", "Soltalio" }, Manager.GetEntities().Select(e => e.Name));
+            Assert.Equal(new[] { "Aimo", "Hermelin", "Soltalio", "Ghost" }, Manager.GetEntities().Select(e => e.Name));
             Assert.Equal("MormorsBedroom", Entity("Aimo").CurrentRoom.Name);
             Assert.Equal(100f, Manager.Power, 0);
             Assert.Equal("Night 1", Text("NightText"));
@@ -338,7 +338,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
         }
 
         [Fact]
-        public void Sound_MovesFainterWithDepth_DoorThuds_AndTemporarySourcesGo()
+        public void Sound_MovesByRoom_FainterWithDepth_DoorThuds_AndTemporarySourcesGo()
         {
             StartNight(calm: true);
             Run("SetEntityRoom Aimo Kitchen", "SetEntityRoom Aimo LeftCorridorNear");
@@ -348,6 +348,10 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
 
             Run("wait 1.5");
             Assert.DoesNotContain(FNHBMSoundManager.Instance.transform.Cast<Transform>(), t => t.name == "TempAudio_AimoSteps");
+
+            Run("SetEntityRoom Aimo Hall", "SetEntityRoom Aimo LivingRoom", "SetEntityRoom Aimo Hall", "SetEntityRoom Aimo Kitchen");
+            Assert.Equal(1, Count("[sound] LivingRoomFloor"));
+            Assert.Equal(1, Count("[sound] HallDoor"));
         }
 
         [Fact]
