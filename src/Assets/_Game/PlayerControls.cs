@@ -299,7 +299,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 
             cameraViewOpen = true;
 
-            OnCameraViewToggled?.Invoke(false);
+            OnCameraViewToggled?.Invoke(true);
         }
 
         private void CloseCameraView()
@@ -311,8 +311,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 
             if (openCameraCoroutine != null)
             {
-                Debug.Log("Camera view already closing");
-                return;
+                StopCoroutine(openCameraCoroutine);
             }
 
             openCameraCoroutine = StartCoroutine(CloseCameraViewCoroutine());

@@ -186,6 +186,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
             for (int i = 0; i < cameraEntries.Count; i++)
             {
                 CameraEntry entry = cameraEntries[i];
+                Gizmos.color = Color.cyan;
 
                 // Draw the position marker
                 Gizmos.DrawSphere(entry.position, 0.1f);

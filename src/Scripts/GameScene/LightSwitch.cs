@@ -75,7 +75,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 
         protected override void HandleEntityMoved(Entity entity, MapNode fromNode, MapNode toNode, bool isQuiet)
         {
-            base.HandleEntityMoved(entity, fromNode, toNode, lightSwitchRenderer);
+            base.HandleEntityMoved(entity, fromNode, toNode, isQuiet);
 
             bool changed = false;
 

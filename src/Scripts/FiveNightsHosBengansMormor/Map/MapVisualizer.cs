@@ -28,6 +28,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor {
 
         void Awake() {
             Manager = GetComponent<FNHBMManager>();
+            Manager.OnEntityMoved += (entity, from, to, isQuiet) => nodeRects.Clear();
+            Manager.OnNightStarted += () => nodeRects.Clear();
             lineTex = new Texture2D(1, 1);
             lineTex.SetPixel(0, 0, Color.white);
             lineTex.Apply();
@@ -143,7 +145,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor {
             // 2a. Place Layer 0
             float currentX = 0f;
             foreach (var node in layers[0]) {
-                xPositions[node] = currentX;
+                xPositions[node] = currentX + nodeSizes[node].x / 2;
                 currentX += nodeSizes[node].x + siblingPadding;
             }
 

@@ -29,6 +29,15 @@ namespace ZenleVia.FiveNightsHosBengansMormor
             FNHBMManager.Instance.OnNightStarted += HandleNightStarted;
         }
 
+        private void OnDisable()
+        {
+            if (FNHBMManager.Instance != null)
+            {
+                FNHBMManager.Instance.OnPowerDepleted -= HandlePowerDepleted;
+                FNHBMManager.Instance.OnNightStarted -= HandleNightStarted;
+            }
+        }
+
         private void HandlePowerDepleted()
         {
             light.enabled = false;

@@ -65,6 +65,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 		public void BeginRun(bool isLeft, float durationInSeconds)
 		{
 			if (runCoroutine != null) StopCoroutine(runCoroutine);
+			leftCorridorVisual.SetActive(false);
+			rightCorridorVisual.SetActive(false);
 
 			GameObject visual = isLeft ? leftCorridorVisual : rightCorridorVisual;
 			Vector3 startPos = GetCorridorStart(isLeft).position;
