@@ -93,9 +93,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             if (show) words = words[..^1];
             int valueAt = hold ? 3 : 2;
             float seconds = 0f, value = 1f;
-            if ((hold && !Number(words[2], out seconds)) || (words.Length > valueAt && !Number(words[valueAt], out value)))
+            if ((hold && (words.Length < 3 || !Number(words[2], out seconds))) || (words.Length > valueAt && !Number(words[valueAt], out value)))
             {
-                Console.WriteLine($"Can't take '{string.Join(" ", words)}': a value is not a number.");
+                Console.WriteLine($"Can't take '{string.Join(" ", words)}': a number is missing or is not a number.");
                 return;
             }
 

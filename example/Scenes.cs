@@ -329,7 +329,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Example
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
             go.transform.position = position;
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
+            return go.TryGetComponent(out T component) ? component : go.AddComponent<T>();
         }
 
         private static void Set(Object target, params (string Field, object Value)[] fields)
