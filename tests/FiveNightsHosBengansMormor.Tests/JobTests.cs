@@ -103,6 +103,12 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Assert.True(Manager.LeftDoorOpen);
             Assert.Equal(0, Count("LightClick"));
             Assert.Equal("Desk", CameraManager.Instance.CurrentEntry.name);
+
+            Manager.RestartCurrentNight();
+            Run("mouse 960 540", "mouse 960 1060");
+            Manager.DrainPower(100f);
+            Run("wait 0.5");
+            Assert.Equal("Desk", CameraManager.Instance.CurrentEntry.name);
         }
 
         [Fact]
@@ -156,6 +162,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             Run("wait 0.5");
             Assert.True(Manager.LeftLightOn && Active("Aimo@BedroomDoorLeft"));
             Action("Interact").Release();
+
+            Run("hold LightSwitch screen");
+            Assert.Contains("Can't take 'hold LightSwitch'", Output.ToString());
         }
 
         [Fact]
@@ -164,7 +173,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Tests
             StartNight(calm: true);
             Material screen = Field<FullScreenPassRendererFeature>(Object.FindAnyObjectByType<CameraFlickerController>(), "fullScreenPassRendererFeature").passMaterial;
 
-            RaiseMonitor();
+            Run("mouse 960 1060");
+            Assert.Equal(1f, Named<CanvasGroup>("CameraMap").alpha);
+            Run("wait 0.5", "mouse 960 540");
             Assert.Equal("LivingRoom", CameraManager.Instance.CurrentEntry.name);
             Assert.True(Manager.IsCameraMonitorUp());
 
