@@ -181,8 +181,6 @@ namespace ZenleVia.FiveNightsHosBengansMormor
             if (cameraEntries == null)
                 return;
 
-            Gizmos.color = Color.cyan;
-
             for (int i = 0; i < cameraEntries.Count; i++)
             {
                 CameraEntry entry = cameraEntries[i];
