@@ -10,7 +10,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         private static readonly DLogCategory SoltalioEntityCategory = new DLogCategory("SoltalioEntity", "#D6D9AE");
 
         // State & Timers
-        private readonly SoltalioDefinition bDef;
+        private readonly SoltalioDefinition sDef;
         private int currentStage = 0;
         private bool isRunning = false;
         private float stunTimer = 0f;
@@ -20,8 +20,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         private float activationThreshold;
         private float cameraUsageTimer = 0f;
 
-        private readonly MapNode leftCorridorFar;
-        private readonly MapNode rightCorridorFar;
+        private readonly MapNode leftCorridor;
+        private readonly MapNode rightCorridor;
 
         private MapNode selectedCorridor;
         private float stealthTimer = 0f;
@@ -32,9 +32,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         public SoltalioEntity(EntityDefinition definition, int threatLevel, MapNode startRoom, MapNode returnRoom, IGameContext context = null)
             : base(definition, threatLevel, startRoom, returnRoom, context)
         {
-            bDef = definition as SoltalioDefinition;
-            leftCorridorFar = this.context.GameMap[bDef.LeftCorridor];
-            rightCorridorFar = this.context.GameMap[bDef.RightCorridor];
+            sDef = definition as SoltalioDefinition;
+            leftCorridor = this.context.GameMap[sDef.LeftCorridor];
+            rightCorridor = this.context.GameMap[sDef.RightCorridor];
 
             ResetActivationTimer();
         }
@@ -58,7 +58,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
                 return;
 
             // 3. Stage 4: Ambush Mode
-            if (currentStage > bDef.MaxStage)
+            if (currentStage > sDef.MaxStage)
             {
                 HandleAmbushLogic();
                 return;
@@ -72,7 +72,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
             {
                 // Anti-Camping logic
                 cameraUsageTimer += Time.deltaTime;
-                float safeTime = Mathf.Lerp(bDef.MaxCameraSafeTime, bDef.MinCameraSafeTime, ThreatLevel / bDef.MaxAILevel);
+                float safeTime = Mathf.Lerp(sDef.MaxCameraSafeTime, sDef.MinCameraSafeTime, ThreatLevel / sDef.MaxAILevel);
 
                 if (cameraUsageTimer > safeTime)
                     activationTimer += Time.deltaTime;
@@ -96,28 +96,28 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         {
             activationTimer = 0f;
 
-            float t = Mathf.Clamp01(ThreatLevel / bDef.MaxAILevel);
-            activationThreshold = Mathf.Lerp(bDef.MaxActivationTime, bDef.MinActivationTime, t);
-            activationThreshold += Random.Range(-bDef.ActivationVariance, bDef.ActivationVariance);
+            float t = Mathf.Clamp01(ThreatLevel / sDef.MaxAILevel);
+            activationThreshold = Mathf.Lerp(sDef.MaxActivationTime, sDef.MinActivationTime, t);
+            activationThreshold += Random.Range(-sDef.ActivationVariance, sDef.ActivationVariance);
         }
 
         private void AdvanceStage()
         {
             currentStage++;
 
-            context.UpdateEntityState(this, Mathf.Min(currentStage, bDef.MaxStage));
+            context.UpdateEntityState(this, Mathf.Min(currentStage, sDef.MaxStage));
 
             DLogger.LogDev($"<color=orange>[SOLTALIO MOVES]</color> Stage {currentStage}. Threshold was {activationThreshold:F1}s.", null, SoltalioEntityCategory);
 
-            if (currentStage < bDef.MaxStage && Random.value < bDef.MoveSoundChance)
+            if (currentStage < sDef.MaxStage && Random.value < sDef.MoveSoundChance)
             {
                 context.TriggerRandomSoundEffect(Definition.DefaultMoveAudioEntries, CurrentRoom);
             }
 
             // Transition to Hallway
-            if (currentStage == bDef.MaxStage)
+            if (currentStage == sDef.MaxStage)
             {
-                selectedCorridor = Random.value > 0.5f ? leftCorridorFar : rightCorridorFar;
+                selectedCorridor = Random.value > 0.5f ? leftCorridor : rightCorridor;
                 ChangeRoom(selectedCorridor, true);
                 currentStage++;
             }
@@ -127,7 +127,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         {
             bool playerLooking = context.IsPlayerWatchingNode(selectedCorridor);
 
-            if (stealthTimer < bDef.AmbushStartDelay)
+            if (stealthTimer < sDef.AmbushStartDelay)
             {
                 stealthTimer += Time.deltaTime;
                 return;
@@ -141,7 +141,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
                 return;
             }
 
-            float currentMaxTime = Mathf.Clamp(bDef.MaxStealthTime - (ThreatLevel * 0.5f), bDef.MinStealthTime, bDef.MaxStealthTime);
+            float currentMaxTime = Mathf.Clamp(sDef.MaxStealthTime - (ThreatLevel * 0.5f), sDef.MinStealthTime, sDef.MaxStealthTime);
 
             // Case B: Patience Expired -> Blind Run
             if (stealthTimer >= currentMaxTime)
@@ -159,8 +159,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
             isRunning = true;
             stealthTimer = 0f;
 
-            bool isLeft = selectedCorridor == leftCorridorFar;
-            float time = visualConfirm ? bDef.VisualArriveTime : bDef.NonVisualArriveTime;
+            bool isLeft = selectedCorridor == leftCorridor;
+            float time = visualConfirm ? sDef.VisualArriveTime : sDef.NonVisualArriveTime;
 
             context.TriggerSoltalioRun(this, isLeft, time, visualConfirm);
         }
@@ -168,7 +168,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         // Called by AttackDoor coroutine if successful
         public void OnAttackBlocked()
         {
-            int drainAmount = bDef.BasePowerDrain + (ThreatLevel / bDef.PowerDrainDivisor);
+            int drainAmount = sDef.BasePowerDrain + (ThreatLevel / sDef.PowerDrainDivisor);
             context.DrainPower(drainAmount);
 
             DLogger.LogDev($"{Name} blocked! Drained {drainAmount}% power.", null, SoltalioEntityCategory);
@@ -190,15 +190,15 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
             stealthTimer = 0f;
 
             // Reset Stage
-            currentStage = Random.value > bDef.ResetToStage1Chance ? 0 : 1;
+            currentStage = Random.value > sDef.ResetToStage1Chance ? 0 : 1;
             context.UpdateEntityState(this, currentStage);
 
             // Return to WC (or definition start)
             ChangeRoom(ReturnRoom, true);
 
             // Recalculate Stun
-            float t = Mathf.Lerp(bDef.MaxStunTime, bDef.MinStunTime, ThreatLevel / bDef.MaxAILevel);
-            stunTimer = Random.Range(t, t + bDef.StunVariance);
+            float t = Mathf.Lerp(sDef.MaxStunTime, sDef.MinStunTime, ThreatLevel / sDef.MaxAILevel);
+            stunTimer = Random.Range(t, t + sDef.StunVariance);
 
             ResetActivationTimer();
             cameraUsageTimer = 0f;
