@@ -177,9 +177,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
         protected void AttemptMoveTo(MapNode target, EntityAction actionDebug)
         {
             // Door Check
-            bool doorOpen;
-
-            if (CurrentRoom.HasDoorTo(target, out doorOpen) && !doorOpen)
+            if (CurrentRoom.HasDoorTo(target, out bool doorOpen) && !doorOpen)
             {
                 OnDoorBlocked(target);
                 return;

@@ -83,7 +83,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 
             public readonly override int GetHashCode()
             {
-                return HashCode.Combine<AudioResource, float>(Audio, Volume);
+                return HashCode.Combine(Audio, Volume);
             }
         }
 

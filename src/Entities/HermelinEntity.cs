@@ -86,7 +86,6 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
             }
 
             stareTimer += Time.deltaTime;
-            float progress = stareTimer / hDef.MaxStareTime;
 
             if (stareTimer >= hDef.MaxStareTime)
             {

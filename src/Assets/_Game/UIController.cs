@@ -104,8 +104,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 
         private void OnUsageChanged(int newUsage)
         {
-            float power = (float)newUsage / 6f;
-            powerUsageImage.fillAmount = power;
+            powerUsageImage.fillAmount = newUsage / 6f;
         }
 
         private void OnPowerChanged(float newPower)

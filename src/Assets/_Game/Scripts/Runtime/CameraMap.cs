@@ -24,13 +24,11 @@ namespace ZenleVia.FiveNightsHosBengansMormor
 
 			foreach (CameraMapEntry entry in cameraMapEntries)
 			{
-				CameraMapEntry capturedEntry = entry;
-
-				if (capturedEntry.CameraButton != null)
+				if (entry.CameraButton != null)
 				{
-					capturedEntry.CameraButton.onClick.AddListener(() =>
+					entry.CameraButton.onClick.AddListener(() =>
 					{
-						HandleCameraButtonClicked(capturedEntry.RoomName);
+						HandleCameraButtonClicked(entry.RoomName);
 					});
 				}
 			}
